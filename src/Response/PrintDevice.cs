@@ -1,0 +1,11 @@
+namespace TeldeNix.Response
+{
+    /// <summary>
+    /// A receipt printer: its port ("COM1", "LPT1") and the COM port's baud rate.
+    /// </summary>
+    public class PrintDevice
+    {
+        public string port { get; set; }
+        public int brauRate { get; set; }
+    }
+}
