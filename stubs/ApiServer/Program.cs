@@ -18,7 +18,8 @@ namespace ApiServer
         public static void Main(string[] args)
         {
             string prefix = args.Length > 0 ? args[0] : "http://localhost:5000/";
-            store = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "store.json"))).AsObject();
+            store = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "store.json")), null,
+                new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).AsObject();
             filesFolder = Path.Combine(AppContext.BaseDirectory, "files");
 
             HttpListener listener = new HttpListener();
