@@ -45,7 +45,6 @@ namespace CefSharp.Wpf
 
     public class ChromiumWebBrowser : ContentControl
     {
-        private readonly Dictionary<string, object> boundObjects = new Dictionary<string, object>();
         private string address;
 
         public IRequestHandler RequestHandler { get; set; }
@@ -71,9 +70,9 @@ namespace CefSharp.Wpf
             }
         }
 
+        /// <summary>No page script runs in this stand-in, so there is nothing to bind the object to.</summary>
         public void RegisterJsObject(string name, object objectToBind, bool camelCaseJavascriptNames = true)
         {
-            boundObjects[name] = objectToBind;
         }
     }
 }
