@@ -48,7 +48,8 @@ namespace TeldeNix
         {
             InitializeComponent();
             // Any exception here is swallowed, so filling stops at the failing step and the page
-            // still opens with whatever was added up to that point.
+            // still opens with whatever was added up to that point; a failing LPT port query only
+            // leaves out the LPT ports, so the saved printers are still loaded.
             try
             {
                 // resize() reads this window's size, so a MainWindow must already be open.
@@ -64,25 +65,31 @@ namespace TeldeNix
 
                 MainWindow.Delay(100); // wait 0.1 sec.
 
-                // Only PnP entities of this device class are listed, and below only names
-                // containing "(LPT" are used; COM ports come from SerialPort instead.
-                SelectQuery query = new SelectQuery("Win32_PnPEntity", "ClassGUID=\"{4D36E978-E325-11CE-BFC1-08002BE10318}\"");
-
-                MainWindow.Delay(100); // wait 0.1 sec.
-
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
-                foreach (ManagementObject place in searcher.Get())
+                try
                 {
-                    string Name = (String)place.Properties["Name"].Value;
-                    if (Name.Contains("(LPT"))
+                    // Only PnP entities of this device class are listed, and below only names
+                    // containing "(LPT" are used; COM ports come from SerialPort instead.
+                    SelectQuery query = new SelectQuery("Win32_PnPEntity", "ClassGUID=\"{4D36E978-E325-11CE-BFC1-08002BE10318}\"");
+
+                    MainWindow.Delay(100); // wait 0.1 sec.
+
+                    ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+                    foreach (ManagementObject place in searcher.Get())
                     {
-                        // Takes the text between "(" and ")": "Printer Port (LPT1)" gives Start at
-                        // 'L' and Last at ')', so Port is "LPT1".
-                        int Start = Name.IndexOf("(LPT") + 1;
-                        int Last = Name.IndexOf(')', Start);
-                        string Port = Name.Substring(Start, Last - Start);
-                        this.portCombo.Items.Add(Port);
+                        string Name = (String)place.Properties["Name"].Value;
+                        if (Name.Contains("(LPT"))
+                        {
+                            // Takes the text between "(" and ")": "Printer Port (LPT1)" gives Start at
+                            // 'L' and Last at ')', so Port is "LPT1".
+                            int Start = Name.IndexOf("(LPT") + 1;
+                            int Last = Name.IndexOf(')', Start);
+                            string Port = Name.Substring(Start, Last - Start);
+                            this.portCombo.Items.Add(Port);
+                        }
                     }
+                }
+                catch (Exception)
+                {
                 }
                 // V1.2.3 출력설정 출력포트 설정 COM 과 LPT 를 함께 지원. End
 
@@ -289,8 +296,14 @@ namespace TeldeNix
                     mySerialPort.Open();
                     // Write then Close on the UI thread; an open or write failure is shown by the
                     // catch below.
-                    mySerialPort.Write(printText);
-                    mySerialPort.Close();
+                    try
+                    {
+                        mySerialPort.Write(printText);
+                    }
+                    finally
+                    {
+                        mySerialPort.Close();
+                    }
 
                     
                 }

@@ -47,10 +47,10 @@ namespace TeldeNix
             
             IRestResponse<SettingResponse> response = restClient.Execute<SettingResponse>(request);
 
-            if (response == null || response.Data.result.code != 1)
+            if (response == null || response.Data?.result?.code != 1)
             {
 
-                MessageBox.Show(response.Data.result.message, "cynobex 주문접수");
+                MessageBox.Show(response.Data?.result?.message ?? response.ErrorMessage, "cynobex 주문접수");
                 mWindow.movePage("error");
 
             }
@@ -206,6 +206,7 @@ namespace TeldeNix
             {
                 RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                 string val = (string)rk.GetValue("TeldeNix");
+                rk.Close();
                 if (val != null && !val.Equals(""))
                 {
                     return true;
@@ -222,6 +223,7 @@ namespace TeldeNix
         {
             RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             rk.SetValue("TeldeNix", System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+            rk.Close();
         }
 
         private void registryDel()
@@ -230,6 +232,7 @@ namespace TeldeNix
             {
                 RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                 rk.DeleteValue("TeldeNix");
+                rk.Close();
             }
             catch (Exception ex)
             {
@@ -271,6 +274,12 @@ namespace TeldeNix
         private void HelpDownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
 
+            ((System.Net.WebClient)sender).Dispose();
+            if (e.Error != null || e.Cancelled)
+            {
+                System.Diagnostics.Process.Start("explorer.exe", guideUrl);
+                return;
+            }
             try
             {
                 System.Diagnostics.Process.Start(helpPdfPath);
@@ -328,7 +337,7 @@ namespace TeldeNix
         private void otherDeviceLogoutButton_Click(object sender, RoutedEventArgs e)
         {
 
-            MainWindow.sendRequest("devices/" + othderDeviceId, Method.DELETE, "{\"name\":\"" + otherDeviceNameLabel.Content.ToString() + "\"}", true);
+            MainWindow.sendRequest("devices/" + othderDeviceId, Method.DELETE, "{\"name\":" + Newtonsoft.Json.JsonConvert.ToString(otherDeviceNameLabel.Content.ToString()) + "}", true);
 
             otherDeviceLogoutButton.Visibility = Visibility.Hidden;
             otherDeviceNameLabel.Content = "";

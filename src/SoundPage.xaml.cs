@@ -78,6 +78,8 @@ namespace TeldeNix
                     MainWindow.volumeSampleProvider.Volume = volume;
 
                     MainWindow.wavePlayer.Init(MainWindow.volumeSampleProvider);
+                    WaveFileReader playedReader = MainWindow.reader;
+                    MainWindow.wavePlayer.PlaybackStopped += (player, stopped) => { ((IWavePlayer)player).Dispose(); playedReader.Dispose(); };
                     MainWindow.wavePlayer.Play();
                     MainWindow.wavePlayer = null;
                     MainWindow.reader = null;
@@ -96,7 +98,10 @@ namespace TeldeNix
             MainWindow.wavePlayer = new WaveOut();
             MainWindow.reader = new WaveFileReader(filePath);
             MainWindow.volumeSampleProvider = new VolumeSampleProvider(MainWindow.reader.ToSampleProvider());
+            MainWindow.volumeSampleProvider.Volume = (float)Math.Round((float)(volumnSlider.Value / 10), 1);
             MainWindow.wavePlayer.Init(MainWindow.volumeSampleProvider);
+            WaveFileReader playedReader = MainWindow.reader;
+            MainWindow.wavePlayer.PlaybackStopped += (player, stopped) => { ((IWavePlayer)player).Dispose(); playedReader.Dispose(); };
             MainWindow.wavePlayer.Play();
             MainWindow.wavePlayer = null;
             MainWindow.reader = null;

@@ -18,8 +18,8 @@ namespace TeldeNix
         {
             InitializeComponent();
             update_url = SettingPage.updateUrl;
-            Uri file_url = new Uri(update_url);
             if (!update_url.Equals("")) {
+                Uri file_url = new Uri(update_url);
                 updateProgressBar.Value = 0;
                 Storyboard story = (Storyboard)this.FindResource("sbSpin");
                 story.Begin(this);
@@ -51,19 +51,27 @@ namespace TeldeNix
                       double Bytesin = double.Parse(e.BytesReceived.ToString());
                       double Totalbytesin = double.Parse(e.TotalBytesToReceive.ToString());
                       double percent = (Bytesin / Totalbytesin) * 100;
-                      updateProgressBar.Value = int.Parse(Math.Truncate(percent).ToString());
+                      if (Totalbytesin > 0)
+                          updateProgressBar.Value = int.Parse(Math.Truncate(percent).ToString());
                   }));
 
         }
 
         void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             try
             {
                 Dispatcher.Invoke(DispatcherPriority.Normal,
                   new Action(
                   delegate ()
                   {
+                      if (e.Error != null || e.Cancelled)
+                      {
+                          MessageBox.Show("다운로드 하지 못했습니다.", "cynobex 주문접수");
+                          Close();
+                          return;
+                      }
                       Process.Start(AppDomain.CurrentDomain.BaseDirectory + "\\bridge.bat");
                       Process.GetCurrentProcess().Kill();
                   }));
