@@ -22,14 +22,14 @@ namespace TeldeNix
         protected override void OnStartup(StartupEventArgs e)
         {
             const string _appName = "Project_CodeName";
-            bool screenActive;
+            bool createdNew;
 
             try
             {
                 // The first instance creates and owns the named mutex; a second start gets
-                // screenActive false. The field keeps the mutex alive for the whole run.
-                _mutex = new Mutex(true, _appName, out screenActive);
-                if (screenActive)
+                // createdNew false. The field keeps the mutex alive for the whole run.
+                _mutex = new Mutex(true, _appName, out createdNew);
+                if (createdNew)
                 {
                     base.OnStartup(e);
                 }
@@ -63,7 +63,7 @@ namespace TeldeNix
             // The button appears only while screenActive is false; Activated sets it true.
             if(mainWindow != null && !mainWindow.screenActive)
             {
-                mainWindow.showAlamButton();
+                mainWindow.showAlarmButton();
             }
         }
     }

@@ -92,7 +92,7 @@ namespace TeldeNix
             Dispatcher.PushFrame(frame);
         }
 
-        public void showAlamButton()
+        public void showAlarmButton()
         {
             if (popupButtonWindow == null)
             {

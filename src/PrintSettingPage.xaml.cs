@@ -175,20 +175,20 @@ namespace TeldeNix
                 portLbl.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#333333"));
                 Panel.SetZIndex(portLbl, 1);
 
-                Label brauLbl = new Label();
-                brauLbl.Style = (Style)this.FindResource("defaultLabel");
-                Thickness braulblThick = brauLbl.Margin;
-                braulblThick.Left = 173;
-                braulblThick.Top = 24;
-                brauLbl.Margin = braulblThick;
-                brauLbl.Content = printList.ElementAt(i).brauRate;
-                brauLbl.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                brauLbl.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-                brauLbl.Height = 18;
-                brauLbl.Width = 55;
-                brauLbl.FontSize = 14;
-                brauLbl.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#333333"));
-                Panel.SetZIndex(brauLbl, 1);
+                Label baudRateLbl = new Label();
+                baudRateLbl.Style = (Style)this.FindResource("defaultLabel");
+                Thickness baudRatelblThick = baudRateLbl.Margin;
+                baudRatelblThick.Left = 173;
+                baudRatelblThick.Top = 24;
+                baudRateLbl.Margin = baudRatelblThick;
+                baudRateLbl.Content = printList.ElementAt(i).brauRate;
+                baudRateLbl.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                baudRateLbl.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+                baudRateLbl.Height = 18;
+                baudRateLbl.Width = 55;
+                baudRateLbl.FontSize = 14;
+                baudRateLbl.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#333333"));
+                Panel.SetZIndex(baudRateLbl, 1);
 
 
                 Button PrintDel = new Button();
@@ -212,7 +212,7 @@ namespace TeldeNix
 
                 printDevicePanel.Children.Add(printDeviceLbl);
                 printDevicePanel.Children.Add(portLbl);
-                printDevicePanel.Children.Add(brauLbl);
+                printDevicePanel.Children.Add(baudRateLbl);
                 printDevicePanel.Children.Add(PrintDel);
                 printDeviceBorder.Child = printDevicePanel;
                 stackPanel.Children.Add(printDeviceBorder);
@@ -221,11 +221,11 @@ namespace TeldeNix
             // Counts include the header row, so "> 1" means at least one printer is listed.
             if(stackPanel.Children.Count> 1)
             {
-                PrintScorllViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
+                PrintScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Visible;
             }
             else
             {
-                PrintScorllViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
+                PrintScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
             }
 
         }
@@ -268,7 +268,7 @@ namespace TeldeNix
                 }
 
                 String port = this.portCombo.Items.GetItemAt(portCombo.SelectedIndex).ToString();
-                int brauRate = (int)this.rateCombo.Items.GetItemAt(rateCombo.SelectedIndex);
+                int baudRate = (int)this.rateCombo.Items.GetItemAt(rateCombo.SelectedIndex);
                 // The trailing blank lines feed paper before the cut command, so the text clears
                 // the cutter.
                 String printText = "테스트입니다\n\n\n\n\n\n\n\n" + PrintCommand.Cut;
@@ -280,7 +280,7 @@ namespace TeldeNix
                     // Korean code page, so the Korean test text is encoded with it when written.
                     mySerialPort.Encoding = System.Text.Encoding.GetEncoding("ks_c_5601-1987");
                     mySerialPort.PortName = port;
-                    mySerialPort.BaudRate = brauRate;
+                    mySerialPort.BaudRate = baudRate;
                     if (mySerialPort.IsOpen)
                         mySerialPort.Close();
                     // 8 data bits, no parity, one stop bit, no flow control; only the baud rate

@@ -18,7 +18,7 @@ namespace TeldeNix
     {
 
         MainWindow mWindow;
-        string othderDeviceId = "";
+        string otherDeviceId = "";
         int code;
         string message;
         string name;
@@ -103,8 +103,8 @@ namespace TeldeNix
                     } else
                     {
                         otherDeviceNameLabel.Content = device.name;
-                        othderDeviceId = device.ID;
-                        otherDeivceLoginDateLabel.Content = "최종로그인 " + device.lastLoginDate;
+                        otherDeviceId = device.ID;
+                        otherDeviceLoginDateLabel.Content = "최종로그인 " + device.lastLoginDate;
                     }
                 }
 
@@ -337,11 +337,11 @@ namespace TeldeNix
         private void otherDeviceLogoutButton_Click(object sender, RoutedEventArgs e)
         {
 
-            MainWindow.sendRequest("devices/" + othderDeviceId, Method.DELETE, "{\"name\":" + Newtonsoft.Json.JsonConvert.ToString(otherDeviceNameLabel.Content.ToString()) + "}", true);
+            MainWindow.sendRequest("devices/" + otherDeviceId, Method.DELETE, "{\"name\":" + Newtonsoft.Json.JsonConvert.ToString(otherDeviceNameLabel.Content.ToString()) + "}", true);
 
             otherDeviceLogoutButton.Visibility = Visibility.Hidden;
             otherDeviceNameLabel.Content = "";
-            otherDeivceLoginDateLabel.Content = "";
+            otherDeviceLoginDateLabel.Content = "";
 
             mWindow.movePage("setting_reload");
 

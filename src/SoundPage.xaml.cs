@@ -17,7 +17,7 @@ namespace TeldeNix
             InitializeComponent();
             mWindow = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
             resize();
-            volumnSlider.Value = TeldeNix.Properties.Settings.Default.Volumn;
+            volumeSlider.Value = TeldeNix.Properties.Settings.Default.Volumn;
 
 
             int soundCnt;
@@ -52,22 +52,22 @@ namespace TeldeNix
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Properties.Settings.Default.Volumn = volumnSlider.Value;
+            Properties.Settings.Default.Volumn = volumeSlider.Value;
             Properties.Settings.Default.Save();
             Close();
         }
 
-        private void volumnSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void volumeSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
         }
 
-        private void volumnSlider_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void volumeSlider_PreviewMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             try
             {
                 if (MainWindow.reader == null)
                 {
-                    float volume = (float)Math.Round((float)(volumnSlider.Value / 10), 1);
+                    float volume = (float)Math.Round((float)(volumeSlider.Value / 10), 1);
 
                     string filePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
                    + "\\TeldeNix\\alert" + soundCombo.SelectedIndex + ".wav";
@@ -98,7 +98,7 @@ namespace TeldeNix
             MainWindow.wavePlayer = new WaveOut();
             MainWindow.reader = new WaveFileReader(filePath);
             MainWindow.volumeSampleProvider = new VolumeSampleProvider(MainWindow.reader.ToSampleProvider());
-            MainWindow.volumeSampleProvider.Volume = (float)Math.Round((float)(volumnSlider.Value / 10), 1);
+            MainWindow.volumeSampleProvider.Volume = (float)Math.Round((float)(volumeSlider.Value / 10), 1);
             MainWindow.wavePlayer.Init(MainWindow.volumeSampleProvider);
             WaveFileReader playedReader = MainWindow.reader;
             MainWindow.wavePlayer.PlaybackStopped += (player, stopped) => { ((IWavePlayer)player).Dispose(); playedReader.Dispose(); };

@@ -6,6 +6,7 @@ namespace TeldeNix.Response
     public class PrintDevice
     {
         public string port { get; set; }
+        // The name the saved PrintList JSON holds.
         public int brauRate { get; set; }
     }
 }
