@@ -98,11 +98,10 @@ namespace TeldeNix
             {
                 if (entry.Key.Equals("posAl"))
                 {
-                    // A null Expires prints as an empty string, so cookies without an expiry are
-                    // skipped.
-                    if (!entry.Value.Expires.ToString().Equals(""))
+                    // Cookies without an expiry are skipped.
+                    if (entry.Value.Expires.HasValue)
                     {
-                        if (DateTime.Compare(Convert.ToDateTime(entry.Value.Expires.ToString()), DateTime.Now) > 0)
+                        if (DateTime.Compare(entry.Value.Expires.Value, DateTime.Now) > 0)
                         {
                             // A fresh copy is set under the target URL instead of reusing the
                             // stored instance.

@@ -92,11 +92,10 @@ namespace TeldeNix
             {
                 if (entry.Key.Equals("posAl"))
                 {
-                    // A null Expires prints as an empty string, which skips cookies with no
-                    // expiry.
-                    if (!entry.Value.Expires.ToString().Equals(""))
+                    // Cookies without an expiry are skipped.
+                    if (entry.Value.Expires.HasValue)
                     {
-                        if (DateTime.Compare(Convert.ToDateTime(entry.Value.Expires.ToString()), DateTime.Now) > 0)
+                        if (DateTime.Compare(entry.Value.Expires.Value, DateTime.Now) > 0)
                         {
                             // A new cookie with the same fields is set under the page URL.
                             Cookie cookie = new Cookie();

@@ -22,7 +22,7 @@ namespace TeldeNix
 
             InitializeComponent();
 
-            string logoPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\" + "TeldeNix" + @"\" + "widget.png";
+            string logoPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\TeldeNix\widget.png";
 
             // If widget.png cannot be loaded, the button keeps its default content.
             try
@@ -48,10 +48,8 @@ namespace TeldeNix
         private void Button_MouseDown(object sender, MouseButtonEventArgs e)
         {
             System.Console.WriteLine("Call Logo_MouseDown ");
-            Point pt = Mouse.GetPosition(WidgetButton);
-            var mousebutton = e.ChangedButton;
 
-            if (mousebutton == MouseButton.Left)
+            if (e.ChangedButton == MouseButton.Left)
             {
                 this.DragMove();
             }

@@ -250,11 +250,9 @@ namespace TeldeNix
             // and bottom.
             double nav_margin_x = (mWindow.Width - 2 - 798) / 2;
             double nav_margin_y = (mWindow.Height - 51 - 549) / 2;
-            double margin_left = nav_margin_y;
-            double margin_right = nav_margin_y;
 
             this.topNav.Width = mWindow.Width;
-            this.gridBody.Margin = new Thickness(nav_margin_x, margin_left, nav_margin_x, margin_right);
+            this.gridBody.Margin = new Thickness(nav_margin_x, nav_margin_y, nav_margin_x, nav_margin_y);
         }
 
         private void TestPrint_Click(object sender, RoutedEventArgs e)
@@ -309,8 +307,7 @@ namespace TeldeNix
                 }
                 else if (port.IndexOf("LPT") != -1)
                 {
-                    byte[] bytes = new byte[printText.Length];
-                    bytes = Encoding.GetEncoding("ks_c_5601-1987").GetBytes(printText);
+                    byte[] bytes = Encoding.GetEncoding("ks_c_5601-1987").GetBytes(printText);
 
                     // "LPT1" becomes the device path "LPT1:". Share mode 0 opens it exclusively;
                     // if the handle is invalid, nothing is printed and no message is shown.
@@ -367,8 +364,6 @@ namespace TeldeNix
             // undo the saved list.
             this.Close();
 
-            var tempClient = new RestClient(MainWindow.apiAddress);
-            tempClient.UserAgent = "TeldeNix/" + MainWindow.version.Major + "." + MainWindow.version.Minor + "." + MainWindow.version.Build + " (com.ixdarix.teldenix; build:" + MainWindow.version.Revision + "; " + MainWindow.osVersion() + ") RestSharp/106.3.1.0";
             // Body is for example {"count":2} for two printers, and {"count":0} after every
             // printer is deleted.
             MainWindow.sendRequest("printers", Method.POST, "{ \"count\":" + this.printList.Count + "}", true);

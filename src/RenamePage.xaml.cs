@@ -44,11 +44,9 @@ namespace TeldeNix
         {
             double nav_margin_x = (mWindow.Width - 2 - 798) / 2;
             double nav_margin_y = (mWindow.Height - 51 - 549) / 2;
-            double margin_left = nav_margin_y;
-            double margin_right = nav_margin_y;
 
             this.topNav.Width = mWindow.Width;
-            this.gridBody.Margin = new Thickness(nav_margin_x, margin_left, nav_margin_x, margin_right);
+            this.gridBody.Margin = new Thickness(nav_margin_x, nav_margin_y, nav_margin_x, nav_margin_y);
         }
 
         private void Close()

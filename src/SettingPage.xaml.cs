@@ -95,7 +95,7 @@ namespace TeldeNix
 
                 foreach (SettingResponse.Device device in devices)
                 {
-                    if (MainWindow.device.Equals(device.ID) == true)
+                    if (MainWindow.device.Equals(device.ID))
                     {
                         Properties.Settings.Default.DeviceName = device.name;
                         Properties.Settings.Default.Save();
@@ -263,7 +263,7 @@ namespace TeldeNix
 
                 helpPdfPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + filename;
 
-                client.DownloadFileAsync(new Uri(guideUrl), Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + filename);
+                client.DownloadFileAsync(url, helpPdfPath);
             }
             else
             {
@@ -359,7 +359,7 @@ namespace TeldeNix
             logoutWindow.ShowInTaskbar = false;
             logoutWindow.ShowDialog();
 
-            if (doLogout == true)
+            if (doLogout)
             {
                 doLogout = false;
                 Close();

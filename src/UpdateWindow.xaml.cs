@@ -48,11 +48,11 @@ namespace TeldeNix
                   new Action(
                   delegate ()
                   {
-                      double Bytesin = double.Parse(e.BytesReceived.ToString());
-                      double Totalbytesin = double.Parse(e.TotalBytesToReceive.ToString());
-                      double percent = (Bytesin / Totalbytesin) * 100;
-                      if (Totalbytesin > 0)
-                          updateProgressBar.Value = int.Parse(Math.Truncate(percent).ToString());
+                      double bytesIn = e.BytesReceived;
+                      double totalBytes = e.TotalBytesToReceive;
+                      double percent = (bytesIn / totalBytes) * 100;
+                      if (totalBytes > 0)
+                          updateProgressBar.Value = Math.Truncate(percent);
                   }));
 
         }
